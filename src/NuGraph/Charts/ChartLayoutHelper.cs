@@ -9,7 +9,6 @@ using i2.Notebook.NuGraph.Concepts;
 using i2.Notebook.NuGraph.Layout;
 using i2.Notebook.NuGraph.Layout.Algorithms;
 using i2.Notebook.NuGraph.Serialization;
-using i2.Notebook.NuGraph.Diagnostics;
 
 namespace i2.Notebook.NuGraph.Charts
 {

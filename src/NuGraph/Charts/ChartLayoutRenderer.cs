@@ -31,6 +31,13 @@ namespace i2.Notebook.NuGraph.Charts {
 
 		bool fitInWindow = false;
 
+		public ChartLayoutRenderer(LNChart chart, TLayoutAlgorithm algorithm)
+			: base(algorithm) {
+
+			this.chart = chart;
+			this.chartModel = ManagedChartUtilities.GetChartModel(chart);
+		}
+
 		public LNChart Chart { get { return chart; } }
 
 		public IChartModel ChartModel { get { return chartModel; } }

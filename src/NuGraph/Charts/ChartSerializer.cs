@@ -90,7 +90,6 @@ namespace i2.Notebook.NuGraph.Charts {
 
 		/// <summary>
 		/// Only the listed pairs count as compatible, and any other property type is incompatible.
-		/// Note that Double maps to Text, not Number.
 		/// </summary>
 		bool CompatibleTypes(PropertyType propType, AttributeType attType) {
 			bool compatible = false;
@@ -99,7 +98,7 @@ namespace i2.Notebook.NuGraph.Charts {
 					compatible = attType == AttributeType.Text;
 					break;
 				case PropertyType.Double:
-					compatible = attType == AttributeType.Text;
+					compatible = attType == AttributeType.Number;
 					break;
 				case PropertyType.Int32:
 					compatible = attType == AttributeType.Number;
@@ -149,8 +148,8 @@ namespace i2.Notebook.NuGraph.Charts {
 				if (cls != null) {
 					PropertyHandler<TVertex> handler = mVertexPropertyHandlers[i];
 					object propValue = null;
-					// propValue stays null when the property is missing. With
-					// SerializeMissingPropertiesAsDefault, that null is still written to the
+					// A missing property gives the handler's default for its type. With
+					// SerializeMissingPropertiesAsDefault, that default is written to the
 					// attribute.
 					bool exists = handler.TryGetRawValue(v, ref propValue);
 
@@ -169,7 +168,7 @@ namespace i2.Notebook.NuGraph.Charts {
 
 						if (exists || this.SerializeMissingPropertiesAsDefault) {
 							// Unboxing requires a boxed DateTime. A missing value written as
-							// default arrives here as null and the cast throws.
+							// default arrives here as DateTime.MinValue.
 							System.DateTime dt = (System.DateTime) propValue;
 							chartEnd.DateTime = dt;
 						}

@@ -225,9 +225,9 @@ namespace i2.Notebook.NuGraph.Charts
     {
       // Curved Lines registry: DWORD 0 = off/straight, 1 = on/curved
       const string cKeyName = @"Software\i2\Analyst's Notebook 7";
-      // OpenSubKey returns null when the key is missing, and the next line then throws. The cast
-      // assumes a DWORD; a value stored as a string fails the cast.
-      var key = Registry.CurrentUser.OpenSubKey(cKeyName);
+      // CreateSubKey opens the key, or makes it where it is missing. The cast assumes a DWORD; a
+      // value stored as a string fails the cast.
+      var key = Registry.CurrentUser.CreateSubKey(cKeyName);
       var curvedLines = (int)key.GetValue("Curved Lines", 0);
       // Any positive value reads as curved, not only 1.
       return curvedLines > 0;
@@ -253,9 +253,8 @@ namespace i2.Notebook.NuGraph.Charts
     {
       int keyValue = (curvedLines) ? 1 : 0;
       const string cKeyName = @"Software\i2\Analyst's Notebook 7";
-      // The key is opened writable and must already exist, because OpenSubKey does not create it.
-      // The handle is never disposed.
-      RegistryKey key = Registry.CurrentUser.OpenSubKey(cKeyName, true);
+      // The key is opened writable, or made where it is missing. The handle is never disposed.
+      RegistryKey key = Registry.CurrentUser.CreateSubKey(cKeyName);
       key.SetValue("Curved Lines", keyValue);
       key.Flush();
     }
@@ -267,7 +266,7 @@ namespace i2.Notebook.NuGraph.Charts
     public static CurvedLineSpline GetCurvedLineSpline()
     {
       const string cKeyName = @"Software\i2\Analyst's Notebook 7";
-      var key = Registry.CurrentUser.OpenSubKey(cKeyName);
+      var key = Registry.CurrentUser.CreateSubKey(cKeyName);
       // Any nonzero stored value maps to Natural, so values other than 0 and 1 still read as
       // Natural.
       var curvedLineSpline = (int)key.GetValue("Curved Line Spline", 0);
@@ -304,7 +303,7 @@ namespace i2.Notebook.NuGraph.Charts
         keyValue = 1;
       }
       const string cKeyName = @"Software\i2\Analyst's Notebook 7";
-      RegistryKey key = Registry.CurrentUser.OpenSubKey(cKeyName, true);
+      RegistryKey key = Registry.CurrentUser.CreateSubKey(cKeyName);
       key.SetValue("Curved Line Spline", keyValue);
       key.Flush();
     }

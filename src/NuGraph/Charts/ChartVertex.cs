@@ -10,7 +10,8 @@ namespace i2.Notebook.NuGraph.Charts
   /// live from the model.
   /// </summary>
   public class ChartVertex : IChartVertex, IIdentifiable,
-                             IComparable<ChartVertex>
+                             IComparable<ChartVertex>,
+                             i2.Notebook.NuGraphJ.Charts.IChartVertex
   {
     private readonly string mID;
 

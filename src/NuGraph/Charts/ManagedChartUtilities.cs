@@ -26,9 +26,9 @@ namespace i2.Notebook.NuGraph.Charts
               chartModel = _chartModel;
             }));
       // The callback runs synchronously inside this call, so chartModel is set by the time it is
-      // returned; if the callback never fires, null is returned. The pointer is truncated to int,
-      // which only holds in a 32-bit process.
-      ichartModelProvider.GetChartModel((int)getChartModelHandler);
+      // returned; if the callback never fires, null is returned. The pointer is passed whole, so
+      // it holds in a 64-bit process too.
+      ichartModelProvider.GetChartModel(getChartModelHandler);
       return chartModel;
     }
 
@@ -47,6 +47,11 @@ namespace i2.Notebook.NuGraph.Charts
       var lngk = chart.FindChartItemById(itemID);
       var result = lngk as LNLink;
       return result;
+    }
+
+    public static LNConnection GetLNConnection(LNChart chart, LinkModel linkModel)
+    {
+      return GetLNLink(chart, linkModel).Connection;
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using i2.Notebook.Internal.Models;
 using i2.Notebook.NuGraph.Concepts;
-using i2.Notebook.NuGraph.Constructs;
 using i2.Notebook.NuGraph.Representations;
 
 namespace i2.Notebook.NuGraph.Charts

@@ -5,7 +5,6 @@ using i2.Notebook.NuGraphJ.Graphs.Representations;
 using i2.Notebook.NuGraphJ.Graphs.Serialization;
 using i2.Notebook.NuGraphJ.Computations;
 using i2.Notebook.NuGraphJ.Layout;
-using i2.Notebook.NuGraphJ.Utilities;
 
 namespace i2.Notebook.NuGraphJ.Charts
 {

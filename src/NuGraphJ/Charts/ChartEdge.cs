@@ -3,7 +3,7 @@ using i2.Notebook.Internal;
 using i2.Notebook.Internal.Models;
 using i2.Notebook.NuGraphJ.Graphs.Representations;
 using i2.Notebook.NuGraphJ.Graphs.Serialization;
-using i2.Notebook.NuGraphJ.Utilities;
+using i2.Notebook.NuGraph.Charts;
 
 namespace i2.Notebook.NuGraphJ.Charts
 {

@@ -4,7 +4,7 @@ using i2.Notebook.NuGraphJ.Graphs.Concepts;
 using Interop.i2NotebookData;
 using i2.Notebook.Internal;
 using i2.Notebook.Internal.Models;
-using i2.Notebook.Internal.Commands;
+using i2.Notebook.NuGraph.Charts;
 
 namespace i2.Notebook.NuGraphJ.Charts
 {

@@ -2,6 +2,7 @@ using Interop.i2NotebookData;
 using i2.Notebook.NuGraphJ.Graphs.Concepts;
 using i2.Notebook.Internal.Collections;
 using i2.Notebook.Internal.Models;
+using i2.Notebook.NuGraph.Charts;
 
 namespace i2.Notebook.NuGraphJ.Charts
 {

@@ -8,7 +8,7 @@ using i2.Notebook.NuGraphJ.Computations;
 using i2.Notebook.Internal.Models;
 using i2.Notebook.Internal.Collections;
 using i2.Notebook.NuGraphJ.Layout;
-using i2.Notebook.NuGraphJ.Utilities;
+using i2.Notebook.NuGraph.Charts;
 
 namespace i2.Notebook.NuGraphJ.Charts
 {

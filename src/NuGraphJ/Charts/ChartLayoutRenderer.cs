@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Interop.i2NotebookData;
 
 using i2.Notebook.Internal.Models;
+using i2.Notebook.NuGraph.Charts;
 using i2.Notebook.NuGraphJ.Graphs;
 using i2.Notebook.NuGraphJ.Layout;
 using i2.Notebook.NuGraphJ.Graphs.Concepts;

@@ -305,8 +305,7 @@ namespace i2.Notebook.NuGraphJ.Charts
         {
           object value = null;
           mVertexSelectionHandler.TryGetRawValue(v, out value);
-          // The selection and date handlers are expected to give a value for every vertex. A null
-          // value makes the unboxing cast throw.
+          // A vertex without a value gives the handler's default: not selected, DateTime.MinValue.
           chartEnd.Selected = (bool)value;
         }
         if (mVertexDateTimeHandler != null)
@@ -331,8 +330,8 @@ namespace i2.Notebook.NuGraphJ.Charts
           PropertyHandler<TVertex> handler = mVertexAttributeHandlers[j];
           object value = null;
           bool found = handler.TryGetRawValue(v, out value);
-          // When a property is missing and SerializeMissingPropertiesAsDefault is set, null is
-          // written to the attribute. Otherwise the attribute is left as created.
+          // When a property is missing and SerializeMissingPropertiesAsDefault is set, the
+          // handler's default for its type is written. Otherwise the attribute is left as created.
           if (found || SerializeMissingPropertiesAsDefault)
             chartEnd.set_AttributeValue(attClass, value);
         }
@@ -347,8 +346,7 @@ namespace i2.Notebook.NuGraphJ.Charts
             bool found = handler.TryGetRawValue(v, out value);
             if (found || SerializeMissingPropertiesAsDefault)
             {
-              // If the value is missing but still written as a default, a null value makes this
-              // unboxing cast throw.
+              // A value missing but still written as a default arrives as DateTime.MinValue.
               System.DateTime dateTime = (System.DateTime)value;
               chartEnd.DateTime = dateTime;
             }

@@ -1,6 +1,5 @@
 using i2.Notebook.Internal.Models;
 using i2.Notebook.NuGraphJ.Graphs.Concepts;
-using i2.Notebook.NuGraphJ.Graphs.Constructs;
 using i2.Notebook.NuGraphJ.Graphs.Representations;
 
 namespace i2.Notebook.NuGraphJ.Charts
