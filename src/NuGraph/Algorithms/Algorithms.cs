@@ -15,10 +15,6 @@ namespace i2.Notebook.NuGraph.Algorithms
 
 		protected AlgorithmBase(TGraph graph)
 		{
-			if (graph == null)
-			{
-				throw new ArgumentNullException("graph");
-			}
 			mVisitedGraph = graph;
 		}
 

@@ -116,10 +116,9 @@ namespace i2.Notebook.NuGraph.Charts
 			ArrowStyle arrowStyle = ArrowStyle.ArrowStyleNone;
 			if (mDirectedLinks)
 			{
-				var connection = link.Connection;
 				// The arrow points at v2's end; the chart may store the ends swapped, so the
-				// connection is checked to pick End1 or End2.
-				arrowStyle = (object)end2 == connection.End2 ? ArrowStyle.ArrowStyleEnd2 : ArrowStyle.ArrowStyleEnd1;
+				// link's own ends are checked to pick End1 or End2.
+				arrowStyle = (object)end2 == link.End2 ? ArrowStyle.ArrowStyleEnd2 : ArrowStyle.ArrowStyleEnd1;
 			}
 
 			var linkStyle = (LNLinkStyle)link.Style;

@@ -161,10 +161,6 @@ namespace i2.Notebook.NuGraph.Layout
 
 		protected RendererBase(TLayoutAlgorithm algorithm)
 		{
-			if (algorithm == null)
-			{
-				throw new ArgumentNullException("algorithm");
-			}
 			mAlgorithm = algorithm;
 		}
 

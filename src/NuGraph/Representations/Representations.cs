@@ -93,10 +93,6 @@ namespace i2.Notebook.NuGraph.Representations
 		/// </summary>
 		public virtual bool AddVertex(TVertex v)
 		{
-			if (v == null)
-			{
-				throw new ArgumentNullException("v");
-			}
 			if (mNeighbours.ContainsKey(v))
 			{
 				return false;
@@ -112,14 +108,10 @@ namespace i2.Notebook.NuGraph.Representations
 		/// </summary>
 		public virtual bool AddEdge(TEdge e)
 		{
-			if (e == null)
-			{
-				throw new ArgumentNullException("e");
-			}
 			var v1 = e.Vertex1;
 			var v2 = e.Vertex2;
 			HashSet<TVertex> out1;
-			if (v1 == null || v2 == null || !mNeighbours.TryGetValue(v1, out out1) || !mNeighbours.ContainsKey(v2))
+			if (!mNeighbours.TryGetValue(v1, out out1) || !mNeighbours.ContainsKey(v2))
 			{
 				return false;
 			}

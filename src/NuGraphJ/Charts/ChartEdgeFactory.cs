@@ -100,10 +100,9 @@ namespace i2.Notebook.NuGraphJ.Charts
             ArrowStyle arrowStyle = ArrowStyle.None;
             if (mDirectedLinks)
             {
-                LNConnection conn = link.Connection;
-                // The arrow is placed at whichever connection end corresponds to v2, so the arrow
-                // always points from v1 to v2 regardless of how the connection orders its ends.
-                bool originatesAtEndB = ((object)e2 == (object)conn.End2);
+                // The arrow is placed at whichever of the link's ends corresponds to v2, so the
+                // arrow always points from v1 to v2 regardless of how the link orders its ends.
+                bool originatesAtEndB = ((object)e2 == (object)link.End2);
                 arrowStyle = originatesAtEndB ? ArrowStyle.End : ArrowStyle.Start;
             }
                 

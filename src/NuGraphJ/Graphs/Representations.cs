@@ -100,8 +100,6 @@ namespace i2.Notebook.NuGraphJ.Graphs.Representations
 
         public virtual bool AddEdge(TEdge e)
         {
-            if (e == null)
-                throw new ArgumentNullException("e");
             if (!mVertexSet.Contains(e.Vertex1) || !mVertexSet.Contains(e.Vertex2))
                 return false;
             if (!mAllowParallelEdges && !mJoinedPairs.Add(new VertexPair(e.Vertex1, e.Vertex2)))
