@@ -1,5 +1,3 @@
-using System;
-
 using i2.Notebook.NuGraph.Concepts;
 
 namespace i2.Notebook.NuGraph.Algorithms

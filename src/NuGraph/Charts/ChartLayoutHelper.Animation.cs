@@ -62,20 +62,22 @@ namespace i2.Notebook.NuGraph.Charts
 		{
 			var renderer = Populate();
 			var layout = mAlgorithm.Layout;
-			var oldPlaces = GetPlaces(layout);
+			var oldPositions = GetPositions(layout);
+			var oldPaths = GetPaths(layout);
 			mAlgorithm.Compute();
-			var newPlaces = GetPlaces(layout);
+			var newPositions = GetPositions(layout);
+			var newPaths = GetPaths(layout);
 
 			for (int step = 1; step <= SmoothSteps; step++)
 			{
 				double t = (double)step / SmoothSteps;
-				foreach (var v in newPlaces.Key.Keys)
+				foreach (var v in newPositions.Keys)
 				{
-					layout.Geometry(v).Position = Between(oldPlaces.Key[v], newPlaces.Key[v], t);
+					layout.Geometry(v).Position = Between(oldPositions[v], newPositions[v], t);
 				}
-				foreach (var pair in newPlaces.Value)
+				foreach (var pair in newPaths)
 				{
-					var oldPath = oldPlaces.Value[pair.Key];
+					var oldPath = oldPaths[pair.Key];
 					layout.ClearEdgePath(pair.Key);
 					for (int i = 0; i < pair.Value.Count; i++)
 					{
@@ -87,13 +89,18 @@ namespace i2.Notebook.NuGraph.Charts
 			}
 		}
 
-		private KeyValuePair<Dictionary<TVertex, Point>, Dictionary<TEdge, List<Point>>> GetPlaces(Layout<TVertex, TEdge> layout)
+		private Dictionary<TVertex, Point> GetPositions(Layout<TVertex, TEdge> layout)
 		{
 			var positions = new Dictionary<TVertex, Point>();
 			foreach (var v in mAlgorithm.VisitedGraph.Vertices)
 			{
 				positions[v] = layout.Geometry(v).Position;
 			}
+			return positions;
+		}
+
+		private Dictionary<TEdge, List<Point>> GetPaths(Layout<TVertex, TEdge> layout)
+		{
 			var paths = new Dictionary<TEdge, List<Point>>();
 			foreach (var e in mAlgorithm.VisitedGraph.Edges)
 			{
@@ -105,7 +112,7 @@ namespace i2.Notebook.NuGraph.Charts
 				}
 				paths[e] = path;
 			}
-			return new KeyValuePair<Dictionary<TVertex, Point>, Dictionary<TEdge, List<Point>>>(positions, paths);
+			return paths;
 		}
 
 		private static Point Between(Point from, Point to, double t)
