@@ -71,7 +71,6 @@ namespace Interop.i2NotebookData
 		public LNAttributeClasses AttributeClasses { get; }
 		public LNViewports Viewports { get; }
 
-		public int SuspendRedrawCount { get; private set; }
 		public bool RedrawSuspended => mSuspendDepth > 0;
 		public int RedrawCount { get; private set; }
 		public int OptionsChangedCount { get; private set; }
@@ -119,7 +118,6 @@ namespace Interop.i2NotebookData
 		public void SuspendRedraw()
 		{
 			mSuspendDepth++;
-			SuspendRedrawCount++;
 		}
 
 		public void ResumeRedraw()

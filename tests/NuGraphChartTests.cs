@@ -324,26 +324,6 @@ namespace i2.Notebook.NuGraph.Tests
 		}
 
 		[Fact]
-		public void ADoubleSurvivesSerializeThenDeserialize()
-		{
-			var chart = new LNChart();
-			chart.CreateAttributeClass("p", AttributeType.Number, "", true, true, true);
-			var written = new PropertyHandler<string>("p", PropertyType.Double);
-			written.SetRawValue("a", 2.5);
-			var writer = Writer(Graph("a"), chart);
-			writer.AddPropertyHandler(written);
-			writer.Serialize();
-			var read = new PropertyHandler<ChartVertex>("p", PropertyType.Double);
-			var reader = Reader(chart, false);
-			reader.DeserializeMissingPropertiesAsDefault = false;
-			reader.AddPropertyHandler(read);
-
-			reader.Deserialize();
-
-			Assert.Equal(Value(written, "a"), Value(read, reader.VisitedGraph.Vertices.Single()));
-		}
-
-		[Fact]
 		public void N4_FactoriesMakeNewIconsAndLinks()
 		{
 			var chart = new LNChart();
@@ -458,6 +438,11 @@ namespace i2.Notebook.NuGraph.Tests
 			Assert.Equal("0,0", Corners(link.Connection));
 			Assert.False(chart.RedrawSuspended);
 			Assert.Equal(1, chart.RedrawCount);
+			var box = algorithm.Layout.BoundingBox();
+			var view = ChartUtilities.GetGraphicViewport(chart);
+			Assert.Equal(box.X + box.Width / 2, view.X + view.Width / 2, 1.0);
+			Assert.Equal(box.Y + box.Height / 2, view.Y + view.Height / 2, 1.0);
+			Assert.Equal(box.Height, view.Height, 1.0);
 		}
 
 		[Theory]

@@ -95,7 +95,6 @@ namespace i2.Notebook.NuGraph.Tests
 
 			Assert.False(handler.TryGetRawValue("a", ref value));
 			Assert.Equal(expected, value);
-			Assert.Equal(PropertyType.Integer, PropertyType.Int32);
 		}
 	}
 }

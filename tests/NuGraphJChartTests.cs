@@ -137,8 +137,12 @@ namespace i2.Notebook.NuGraphJ.Tests
             {
                 LNChart chart = new LNChart();
                 LNAttributeClass colour = chart.CreateAttributeClass("Colour", AttributeType.Text, "", false, false, false);
+                LNAttributeClass age = chart.CreateAttributeClass("Age", AttributeType.Number, "", false, false, false);
+                LNAttributeClass rank = chart.CreateAttributeClass("Rank", AttributeType.Text, "", false, false, false);
                 var serializer = new ChartSerializer<HGraph<string, Edge<string>>, string, Edge<string>>(graph, withLayout ? layout : null, v => v, e => e.Vertex1 + e.Vertex2, chart);
                 serializer.AddVertexAttributeHandler(Handler("Colour", PropertyType.AsString, "a", "red"));
+                serializer.AddVertexAttributeHandler(Handler("Age", PropertyType.AsInt, "a", 7));
+                serializer.AddVertexAttributeHandler(Handler("Rank", PropertyType.AsInt, "a", 7));
                 serializer.VertexLabelHandler = Handler("Label", PropertyType.AsString, "a", "Alpha");
                 serializer.VertexSelectionHandler = Handler("Selected", PropertyType.AsBool, "b", true);
                 serializer.VertexDateTimeHandler = Handler("Time", PropertyType.AsDateTime, "b", new DateTime(2020, 1, 2));
@@ -149,6 +153,8 @@ namespace i2.Notebook.NuGraphJ.Tests
                 LNEntity[] ends = chart.Entities[CHART_SELECT_ALL].ToArray();
                 Assert.Equal(new[] { "Alpha", "b" }, ends.Select(end => end.Label));
                 Assert.Equal(new object[] { "red", "" }, ends.Select(end => end.get_AttributeValue(colour)));
+                Assert.Equal(7, ends[0].get_AttributeValue(age));
+                Assert.Equal(new object[] { null, null }, ends.Select(end => end.get_AttributeValue(rank)));
                 Assert.Equal(new[] { false, true }, ends.Select(end => end.Selected));
                 Assert.Equal(new DateTime(2020, 1, 2), ends[1].DateTime);
                 LNLink link = chart.Links[CHART_SELECT_ALL].Single();

@@ -349,11 +349,6 @@ namespace i2.Notebook.NuGraphJ.Layout
             mVisitedGraph = graph;
         }
 
-        public TGraph VisitedGraph
-        {
-            get { return mVisitedGraph; }
-        }
-
         public void Render(Layout<TVertex, TEdge> layout)
         {
             PreRender(layout);

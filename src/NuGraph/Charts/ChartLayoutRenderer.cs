@@ -36,6 +36,7 @@ namespace i2.Notebook.NuGraph.Charts {
 
 			this.chart = chart;
 			this.chartModel = ManagedChartUtilities.GetChartModel(chart);
+			this.fitInWindow = true;
 		}
 
 		public LNChart Chart { get { return chart; } }

@@ -164,11 +164,6 @@ namespace i2.Notebook.NuGraph.Layout
 			mAlgorithm = algorithm;
 		}
 
-		public TLayoutAlgorithm Algorithm
-		{
-			get { return mAlgorithm; }
-		}
-
 		public void Render()
 		{
 			var layout = mAlgorithm.Layout;

@@ -45,8 +45,8 @@ namespace i2.Notebook.NuGraphJ.Charts
 
         /// <summary>
         /// One edge for each shown link whose two ends have vertices, from EndA to EndB. With
-        /// layout rules a run of links between the same two ends gives one edge, since a layout
-        /// moves the connection rather than each link.
+        /// layout rules a run of links with the same EndA and the same EndB gives one edge, since a
+        /// layout moves the connection rather than each link; links the other way give another.
         /// </summary>
         private void CreateEdges(Dictionary<EndModel, TVertex> endModelToVertexMap, bool reversal)
         {

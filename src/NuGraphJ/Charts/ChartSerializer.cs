@@ -154,8 +154,7 @@ namespace i2.Notebook.NuGraphJ.Charts
       return attClass;
     }
     /// <summary>
-    /// Both AsString and AsInt count as compatible only with chString, so an int property maps only
-    /// to a string chart attribute. Any other PropertyType is never compatible.
+    /// Only the listed pairs count as compatible. Any other PropertyType is never compatible.
     /// </summary>
     bool CompatibleTypes(PropertyType propType, AttributeType attType)
     {
@@ -166,7 +165,7 @@ namespace i2.Notebook.NuGraphJ.Charts
         compatible = attType == AttributeType.chString;
         break;
       case PropertyType.AsInt:
-        compatible = attType == AttributeType.chString;
+        compatible = attType == AttributeType.Number;
         break;
       case PropertyType.AsBool:
         compatible = attType == AttributeType.chBoolean;
@@ -305,7 +304,7 @@ namespace i2.Notebook.NuGraphJ.Charts
         {
           object value = null;
           mVertexSelectionHandler.TryGetRawValue(v, out value);
-          // A vertex without a value gives the handler's default: not selected, DateTime.MinValue.
+          // A vertex without a value gives the handler's default: not selected.
           chartEnd.Selected = (bool)value;
         }
         if (mVertexDateTimeHandler != null)
