@@ -65,13 +65,12 @@ namespace i2.Notebook.NuGraph.Charts
         }
 
         /// <summary>
-        /// Orders edges by the link's native item id truncated to int; the subtraction can overflow
-        /// when the two ids are far apart, giving the wrong sign.
+        /// Orders edges by the link's native item id, the chart's int item id.
         /// </summary>
         public int CompareTo(ChartEdge other) {
             var thisId = (int)this.mLinkModel.ItemId;
             var otherId = (int)other.ChartLinkModel.ItemId;
-            return thisId - otherId;
+            return thisId.CompareTo(otherId);
         }
 	}
 }

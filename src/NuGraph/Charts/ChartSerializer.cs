@@ -116,13 +116,15 @@ namespace i2.Notebook.NuGraph.Charts {
 				return;
 			}
 			Chart.SuspendRedraw();
-
-			// Icons must exist before links, because links are created from the map of vertex to
-			// icon.
-			PropertyMap<TVertex, LNEnd> chartEnds = CreateChartEnds();
-			CreateChartLinks(chartEnds);
-
-			Chart.ResumeRedraw();
+			try {
+				// Icons must exist before links, because links are created from the map of vertex to
+				// icon.
+				PropertyMap<TVertex, LNEnd> chartEnds = CreateChartEnds();
+				CreateChartLinks(chartEnds);
+			}
+			finally {
+				Chart.ResumeRedraw();
+			}
 		}
 
 		PropertyMap<TVertex, LNEnd> CreateChartEnds() {

@@ -227,10 +227,12 @@ namespace i2.Notebook.NuGraph.Charts
       const string cKeyName = @"Software\i2\Analyst's Notebook 7";
       // CreateSubKey opens the key, or makes it where it is missing. The cast assumes a DWORD; a
       // value stored as a string fails the cast.
-      var key = Registry.CurrentUser.CreateSubKey(cKeyName);
-      var curvedLines = (int)key.GetValue("Curved Lines", 0);
-      // Any positive value reads as curved, not only 1.
-      return curvedLines > 0;
+      using (var key = Registry.CurrentUser.CreateSubKey(cKeyName))
+      {
+        var curvedLines = (int)key.GetValue("Curved Lines", 0);
+        // Any positive value reads as curved, not only 1.
+        return curvedLines > 0;
+      }
     }
 
     /// <summary>
@@ -253,10 +255,12 @@ namespace i2.Notebook.NuGraph.Charts
     {
       int keyValue = (curvedLines) ? 1 : 0;
       const string cKeyName = @"Software\i2\Analyst's Notebook 7";
-      // The key is opened writable, or made where it is missing. The handle is never disposed.
-      RegistryKey key = Registry.CurrentUser.CreateSubKey(cKeyName);
-      key.SetValue("Curved Lines", keyValue);
-      key.Flush();
+      // The key is opened writable, or made where it is missing, and closed after the write.
+      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(cKeyName))
+      {
+        key.SetValue("Curved Lines", keyValue);
+        key.Flush();
+      }
     }
 
     /// <summary>
@@ -266,10 +270,13 @@ namespace i2.Notebook.NuGraph.Charts
     public static CurvedLineSpline GetCurvedLineSpline()
     {
       const string cKeyName = @"Software\i2\Analyst's Notebook 7";
-      var key = Registry.CurrentUser.CreateSubKey(cKeyName);
-      // Any nonzero stored value maps to Natural, so values other than 0 and 1 still read as
-      // Natural.
-      var curvedLineSpline = (int)key.GetValue("Curved Line Spline", 0);
+      int curvedLineSpline;
+      using (var key = Registry.CurrentUser.CreateSubKey(cKeyName))
+      {
+        // Any nonzero stored value maps to Natural, so values other than 0 and 1 still read as
+        // Natural.
+        curvedLineSpline = (int)key.GetValue("Curved Line Spline", 0);
+      }
       // 0 = Catmull_Rom, 1 = Natural;
       var result = CurvedLineSpline.Catmull_Rom;
       if (curvedLineSpline != 0)
@@ -303,9 +310,11 @@ namespace i2.Notebook.NuGraph.Charts
         keyValue = 1;
       }
       const string cKeyName = @"Software\i2\Analyst's Notebook 7";
-      RegistryKey key = Registry.CurrentUser.CreateSubKey(cKeyName);
-      key.SetValue("Curved Line Spline", keyValue);
-      key.Flush();
+      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(cKeyName))
+      {
+        key.SetValue("Curved Line Spline", keyValue);
+        key.Flush();
+      }
     }
 
     /// <summary>
@@ -619,7 +628,7 @@ namespace i2.Notebook.NuGraph.Charts
 
     public static int CompareEndsById(LNEnd end1, LNEnd end2)
     {
-      return (end1.Id - end2.Id);
+      return end1.Id.CompareTo(end2.Id);
     }
 
     /// <summary>
@@ -664,10 +673,10 @@ namespace i2.Notebook.NuGraph.Charts
     {
       // Links are ordered by End1 ID and then by End2 ID, so links between the same pair of ends
       // compare equal and List.Sort may reorder them.
-      var result = (link1.End1.Id - link2.End1.Id);
+      var result = link1.End1.Id.CompareTo(link2.End1.Id);
       if (result == 0)
       {
-        result = (link1.End2.Id - link2.End2.Id);
+        result = link1.End2.Id.CompareTo(link2.End2.Id);
       }
       return result;
     }
@@ -756,10 +765,10 @@ namespace i2.Notebook.NuGraph.Charts
     public static int CompareConnectionsByEndId(LNConnection connection1,
                                                 LNConnection connection2)
     {
-      var result = (connection1.End1.Id - connection2.End1.Id);
+      var result = connection1.End1.Id.CompareTo(connection2.End1.Id);
       if (result == 0)
       {
-        result = (connection1.End2.Id - connection2.End2.Id);
+        result = connection1.End2.Id.CompareTo(connection2.End2.Id);
       }
       return result;
     }

@@ -74,8 +74,8 @@ namespace i2.Notebook.NuGraph.Charts
     {
       int id = (int)mEndModel.ItemId;
       int otherId = (int)other.ChartEndModel.ItemId;
-      // Subtracting the IDs assumes the difference fits in an int. A null other throws.
-      return id - otherId;
+      // A null other throws.
+      return id.CompareTo(otherId);
     }
   }
 }

@@ -83,8 +83,7 @@ namespace i2.Notebook.NuGraph.Charts
 
     public static int CompareEndModelsById(EndModel end1, EndModel end2)
     {
-      // Subtraction-based, so it assumes the IDs do not overflow when subtracted.
-      return ((int)end1.ItemId - (int)end2.ItemId);
+      return ((int)end1.ItemId).CompareTo((int)end2.ItemId);
     }
 
     public static string GetTypeName(EndModel endModel)
@@ -125,8 +124,7 @@ namespace i2.Notebook.NuGraph.Charts
 
             var itemIdA = (int)endModelA.ItemId;
             var itemIdB = (int)endModelB.ItemId;
-            // Explicit comparison is used here, so the final tie-break cannot overflow the way the
-            // subtracting comparers can.
+            // Explicit comparison is used here, so the final tie-break cannot overflow.
             if (itemIdA < itemIdB)
             {
               result = -1;
@@ -168,10 +166,10 @@ namespace i2.Notebook.NuGraph.Charts
     {
       // Links joining the same pair of ends in the same orientation compare equal, so their order
       // after sorting is not fixed.
-      var result = ((int)link1.EndA.ItemId - (int)link2.EndA.ItemId);
+      var result = ((int)link1.EndA.ItemId).CompareTo((int)link2.EndA.ItemId);
       if (result == 0)
       {
-        result = ((int)link1.EndB.ItemId - (int)link2.EndB.ItemId);
+        result = ((int)link1.EndB.ItemId).CompareTo((int)link2.EndB.ItemId);
       }
       return result;
     }

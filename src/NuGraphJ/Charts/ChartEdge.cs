@@ -65,15 +65,14 @@ namespace i2.Notebook.NuGraphJ.Charts
         #region IComparable<ChartEdge> Members
 
         /// <summary>
-        /// Orders edges by the link's item id. The subtraction can overflow and give the wrong sign
-        /// when the ids are far apart.
+        /// Orders edges by the link's item id.
         /// </summary>
         public int CompareTo(ChartEdge other)
         {
             // assume that the Item Id implements the IntPtr <=> Int conversion.
             int v1 = (int) mLinkModel.ItemId;
             int v2 = (int) other.ChartLinkModel.ItemId;
-            return v1 - v2;
+            return v1.CompareTo(v2);
         }
 
         #endregion

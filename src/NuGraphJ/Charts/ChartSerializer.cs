@@ -254,12 +254,17 @@ namespace i2.Notebook.NuGraphJ.Charts
         return;
       // serialize the nodes first
       Chart.SuspendRedraw();
-      Dictionary<TVertex, LNEnd> vChartEnd = CreateChartEnds();
+      try
+      {
+        Dictionary<TVertex, LNEnd> vChartEnd = CreateChartEnds();
 
-      // serialize the links second
-      CreateChartLinks(vChartEnd);
-
-      Chart.ResumeRedraw();
+        // serialize the links second
+        CreateChartLinks(vChartEnd);
+      }
+      finally
+      {
+        Chart.ResumeRedraw();
+      }
     }
     Dictionary<TVertex, LNEnd> CreateChartEnds()
     {
