@@ -136,7 +136,7 @@ namespace i2.Notebook.NuGraph.Tests
 		}
 
 		[Fact]
-		public void N1_EveryChartToGraphVariantTakesShownEndsAndLinks()
+		public void EveryChartToGraphVariantTakesShownEndsAndLinks()
 		{
 			var chart = new LNChart();
 			var a = Icon(chart, "a");
@@ -168,7 +168,7 @@ namespace i2.Notebook.NuGraph.Tests
 		}
 
 		[Fact]
-		public void N2_DeserializerReadsAttributesAndDateTimeThroughHandlers()
+		public void DeserializerReadsAttributesAndDateTimeThroughHandlers()
 		{
 			var chart = new LNChart();
 			var weight = chart.CreateAttributeClass("weight", AttributeType.Number, "", true, true, true);
@@ -276,7 +276,7 @@ namespace i2.Notebook.NuGraph.Tests
 		}
 
 		[Fact]
-		public void N3_SerializerDrawsIconsLinksAndAttributes()
+		public void SerializerDrawsIconsLinksAndAttributes()
 		{
 			var chart = new LNChart();
 			chart.CurrentLinkStyle.set_SubItemVisible(SubItem.LinkLabelText, false);
@@ -324,7 +324,7 @@ namespace i2.Notebook.NuGraph.Tests
 		}
 
 		[Fact]
-		public void N4_FactoriesMakeNewIconsAndLinks()
+		public void FactoriesMakeNewIconsAndLinks()
 		{
 			var chart = new LNChart();
 			chart.CurrentLinkStyle.set_SubItemVisible(SubItem.LinkLabelText, false);
@@ -395,7 +395,7 @@ namespace i2.Notebook.NuGraph.Tests
 		}
 
 		[Fact]
-		public void N5_PopulatorReadsExtentsAndCorners()
+		public void PopulatorReadsExtentsAndCorners()
 		{
 			var chart = new LNChart();
 			var link = Link(chart, Icon(chart, "a", 50, 60), Icon(chart, "b", 200, 60));
@@ -413,7 +413,7 @@ namespace i2.Notebook.NuGraph.Tests
 		}
 
 		[Fact]
-		public void N6_RendererMovesIconsAndCornersToTheLayout()
+		public void RendererMovesIconsAndCornersToTheLayout()
 		{
 			var chart = new LNChart();
 			var a = Icon(chart, "a");
@@ -495,7 +495,7 @@ namespace i2.Notebook.NuGraph.Tests
 		[InlineData(ChartAnimationMode.None, 1, 1)]
 		[InlineData(ChartAnimationMode.Smooth, 2, 100)]
 		[InlineData(ChartAnimationMode.Internal, 3, 3)]
-		public void N7_LayoutHelperLaysTheChartOutInEachModeAndArrangesLabels(ChartAnimationMode mode, int minDraws, int maxDraws)
+		public void LayoutHelperLaysTheChartOutInEachModeAndArrangesLabels(ChartAnimationMode mode, int minDraws, int maxDraws)
 		{
 			var chart = new LNChart();
 			var a = Icon(chart, "a", 10, 10);
@@ -520,7 +520,7 @@ namespace i2.Notebook.NuGraph.Tests
 		}
 
 		[Fact]
-		public void N8_ChartVocabularyIsFoundOrMadeOnceAndAttributesLoadedAndDeleted()
+		public void ChartVocabularyIsFoundOrMadeOnceAndAttributesLoadedAndDeleted()
 		{
 			var chart = new LNChart();
 			var person = ChartUtilities.GetEntityType("Person", "p.ico", 1, chart);
@@ -554,7 +554,7 @@ namespace i2.Notebook.NuGraph.Tests
 		}
 
 		[Fact]
-		public void N9_CurvedLinesAndSplineAreKeptAndChartsRefreshed()
+		public void CurvedLinesAndSplineAreKeptAndChartsRefreshed()
 		{
 			var chart = new LNChart();
 			var oldCurved = ChartUtilities.GetCurvedLines();
@@ -584,7 +584,7 @@ namespace i2.Notebook.NuGraph.Tests
 		}
 
 		[Fact]
-		public void N10_LinkLabelsOfNamedShownLinksGoToTheMidPoint()
+		public void LinkLabelsOfNamedShownLinksGoToTheMidPoint()
 		{
 			var chart = new LNChart();
 			var a = Icon(chart, "a", 0, 0);
@@ -627,7 +627,7 @@ namespace i2.Notebook.NuGraph.Tests
 		}
 
 		[Fact]
-		public void N11_FitBoxInViewThenGetGraphicViewportShowsTheBox()
+		public void FitBoxInViewThenGetGraphicViewportShowsTheBox()
 		{
 			var chart = new LNChart();
 
@@ -655,7 +655,7 @@ namespace i2.Notebook.NuGraph.Tests
 		}
 
 		[Fact]
-		public void N12_ItemsAreListedByWhatIsShown()
+		public void ItemsAreListedByWhatIsShown()
 		{
 			Assert.True(ChartUtilities.IsEmptyChart(new LNChart()));
 			var chart = new LNChart();
@@ -695,7 +695,7 @@ namespace i2.Notebook.NuGraph.Tests
 		}
 
 		[Fact]
-		public void N12_ArrowsAreCountedAtTheEndTheyPointToAndVerticesSortByPlaneTypeLabelAndId()
+		public void ArrowsAreCountedAtTheEndTheyPointToAndVerticesSortByPlaneTypeLabelAndId()
 		{
 			var chart = new LNChart();
 			var a = Icon(chart, "a");

@@ -101,7 +101,7 @@ namespace i2.Notebook.NuGraphJ.Tests
         }
 
         [Fact]
-        public void J1_ChartBecomesGraphOfShownEndsAndLinks()
+        public void ChartBecomesGraphOfShownEndsAndLinks()
         {
             LNChart chart = new LNChart();
             LNEntity[] e = Icons(chart, "a b c");
@@ -121,7 +121,7 @@ namespace i2.Notebook.NuGraphJ.Tests
         }
 
         [Fact]
-        public void J2_GraphIsWrittenOntoChartWithHandlersWithAndWithoutLayout()
+        public void GraphIsWrittenOntoChartWithHandlersWithAndWithoutLayout()
         {
             var graph = new HGraph<string, Edge<string>>(true);
             graph.AddVertex("a");
@@ -166,7 +166,7 @@ namespace i2.Notebook.NuGraphJ.Tests
         }
 
         [Fact]
-        public void J3_EdgeFactoryMakesDirectedLabelledLinkAndIdsExistingOnes()
+        public void EdgeFactoryMakesDirectedLabelledLinkAndIdsExistingOnes()
         {
             LNChart chart = new LNChart();
             LNEntity[] ends = Icons(chart, "a b");
@@ -187,7 +187,7 @@ namespace i2.Notebook.NuGraphJ.Tests
         }
 
         [Fact]
-        public void J4_PopulatorReadsEndsCornersAndShownLinkLabels()
+        public void PopulatorReadsEndsCornersAndShownLinkLabels()
         {
             LNChart chart = new LNChart();
             LNEntity[] ends = Icons(chart, "a b");
@@ -211,7 +211,7 @@ namespace i2.Notebook.NuGraphJ.Tests
         }
 
         [Fact]
-        public void J5_RendererMovesEndsCornersAndLabels()
+        public void RendererMovesEndsCornersAndLabels()
         {
             LNChart chart = new LNChart();
             LNEntity[] ends = Icons(chart, "a b");
