@@ -52,7 +52,7 @@ namespace i2.Notebook.NuGraph.Charts
 		private void CreateEdges(Dictionary<EndModel, TVertex> vertices, bool reversal)
 		{
 			var links = ManagedChartUtilities.GetLinkModels(ChartModel, true);
-			for (var k = 0; k < links.Count; k += mLayoutRules ? GetN(k, links) : 1)
+			for (var k = 0; k < links.Count; k += mLayoutRules ? CountSameEndLinks(k, links) : 1)
 			{
 				var link = links[k];
 				TVertex vA, vB;

@@ -257,7 +257,7 @@ namespace i2.Notebook.NuGraph.Charts
 		/// Counts the run of links starting at index k that share the same EndA and EndB. For ends
 		/// A,B,A,B,C at k = 0 the result is 2. The list must be sorted so such links are adjacent.
 		/// </summary>
-		private int GetN(int k, List<LinkModel> links)
+		private int CountSameEndLinks(int k, List<LinkModel> links)
 		{
 			var first = links[k];
 			for (var n = k + 1; n < links.Count; ++n)

@@ -81,13 +81,13 @@ namespace i2.Notebook.NuGraph.Charts {
 				// Corners are stored relative to End1. When Vertex1 is End1 they are appended in
 				// chart order; otherwise each is inserted at index 0, so the path is reversed to
 				// run from Vertex1.
-				bool reverse = chartEnd == chartLink.End1;
+				bool vertex1IsEnd1 = chartEnd == chartLink.End1;
 				// AddEdge may keep an existing path, so it is emptied before corners are added.
 				layout.ClearEdgePath(e);
 				for(int i = 0; i < chartLink.CornerCount; i++) {
 					LNCorner corner = chartLink.get_Corner(i);
 					Point p = new Point(corner.X, corner.Y);
-					if (reverse) {
+					if (vertex1IsEnd1) {
 						layout.AddControlPoint(e, p);
 					}
 					else {

@@ -150,15 +150,15 @@ namespace i2.Notebook.NuGraph.Charts {
 			LNEnd chartEnd =
 				ManagedChartUtilities.GetLNEnd(chart, e.Vertex1.ChartEndModel);
 
-            bool reverse = chartEnd == conn.End1;
+            bool vertex1IsEnd1 = chartEnd == conn.End1;
 
 			for(int i = 0; i < layoutCorners; i++) {
 				Point p = geometry.GetControlPoint(i);
 				// This mirrors the populator. When Vertex1 is End1, corner i maps to control point
 				// i; otherwise the order is reversed. For example, with 3 corners, control point 0
 				// goes to corner 2.
-				int rIndex = reverse ? i : layoutCorners - i - 1;
-				LNCorner chartCorner = conn.get_Corner(rIndex);
+				int cornerIndex = vertex1IsEnd1 ? i : layoutCorners - i - 1;
+				LNCorner chartCorner = conn.get_Corner(cornerIndex);
 				chartCorner.Move((int) p.X, (int) p.Y);
 			}
 		}

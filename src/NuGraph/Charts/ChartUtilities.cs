@@ -324,8 +324,8 @@ namespace i2.Notebook.NuGraph.Charts
     {
       // The cast with "as" yields null if the chart does not implement Ii2Options, and the call on
       // the next line then throws.
-      var optionsChanged = chart as Ii2Options;
-      optionsChanged.OnOptionsChanged();
+      var options = chart as Ii2Options;
+      options.OnOptionsChanged();
 
       // Refresh the chart by messing around with link corner positions.
       chart.SuspendRedraw();
@@ -466,9 +466,8 @@ namespace i2.Notebook.NuGraph.Charts
       currY = objLNLink.End2.Y;
       runningLinkLength += Math.Sqrt(Math.Pow(currX - prevX, 2) + Math.Pow(currY - prevY, 2));
 
-      // The name is misleading: the value is the divisor 2, not a half.
-      const double cHalf = 2.0;
-      double midPointLength = runningLinkLength / cHalf;
+      const double cMidPointDivisor = 2.0;
+      double midPointLength = runningLinkLength / cMidPointDivisor;
       labelSegment = -1;
       segmentLength = 0.0;
       double runningSegmentLength = 0;
@@ -651,9 +650,9 @@ namespace i2.Notebook.NuGraph.Charts
 
       // All links are fetched and then filtered by IsShownOnChart, rather than selected through a
       // mask.
-      var lngks = chart.Links[ChartItemSelectionMask.cmNone];
+      var chartLinks = chart.Links[ChartItemSelectionMask.cmNone];
 
-      foreach (LNLink chartLink in lngks)
+      foreach (LNLink chartLink in chartLinks)
       {
         if (IsShownOnChart(chartLink))
         {
@@ -779,8 +778,8 @@ namespace i2.Notebook.NuGraph.Charts
       arrowCount1 = 0;
       arrowCount2 = 0;
 
-      var crossArrowsEnd1 = chartConnection.End1;
-      var crossArrowsEnd2 = chartConnection.End2;
+      var connectionEnd1 = chartConnection.End1;
+      var connectionEnd2 = chartConnection.End2;
 
       foreach (LNLink chartLink in chartConnection.Links)
       {
@@ -793,7 +792,7 @@ namespace i2.Notebook.NuGraph.Charts
           case ArrowStyle.Arrow1FromEnd1ToEnd2:
             // A link may run in the opposite direction to its connection. Its ends are compared
             // with the connection's ends so each arrow is counted at the end it points to.
-            if (chartLink.End2 == crossArrowsEnd2)
+            if (chartLink.End2 == connectionEnd2)
             {
               arrowCount2++;
             }
@@ -804,7 +803,7 @@ namespace i2.Notebook.NuGraph.Charts
             break;
 
           case ArrowStyle.Arrow2FromEnd2ToEnd1:
-            if (chartLink.End1 == crossArrowsEnd1)
+            if (chartLink.End1 == connectionEnd1)
             {
               arrowCount1++;
             }

@@ -72,8 +72,8 @@ namespace i2.Notebook.NuGraph.Charts
     {
       // The icon is created at 0,0, with id used both as its label and as its description text.
       // The vertex is then resolved through the chart model by the new item's ID.
-      var lngk = mChart.CreateIcon(mIconStyle, 0, 0, id, id);
-      var itemId = (IntPtr)lngk.Id;
+      var icon = mChart.CreateIcon(mIconStyle, 0, 0, id, id);
+      var itemId = (IntPtr)icon.Id;
       var endModel = mChartModel.Ends[itemId];
       var vertex = new ChartVertex(id, endModel);
       return vertex;
@@ -93,10 +93,10 @@ namespace i2.Notebook.NuGraph.Charts
       {
         case ChartItemIdType.ItemIdentity:
           {
-            var lngk = ManagedChartUtilities.GetLNEnd(mChart, endModel);
-            var ientity = lngk as LNEntity;
+            var chartEnd = ManagedChartUtilities.GetLNEnd(mChart, endModel);
+            var entity = chartEnd as LNEntity;
             // Throws if the end is not an LNEntity, because "as" yields null.
-            id = ientity.Identity;
+            id = entity.Identity;
             break;
           }
 

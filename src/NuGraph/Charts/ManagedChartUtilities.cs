@@ -35,17 +35,17 @@ namespace i2.Notebook.NuGraph.Charts
     public static LNEnd GetLNEnd(LNChart chart, EndModel endModel)
     {
       var itemID = (int)endModel.ItemId;
-      var lngk = chart.FindChartItemById(itemID);
+      var chartItem = chart.FindChartItemById(itemID);
       // Returns null when the ID is not found or the item is not an end.
-      var result = lngk as LNEnd;
+      var result = chartItem as LNEnd;
       return result;
     }
 
     public static LNLink GetLNLink(LNChart chart, LinkModel linkModel)
     {
       var itemID = (int)linkModel.ItemId;
-      var lngk = chart.FindChartItemById(itemID);
-      var result = lngk as LNLink;
+      var chartItem = chart.FindChartItemById(itemID);
+      var result = chartItem as LNLink;
       return result;
     }
 

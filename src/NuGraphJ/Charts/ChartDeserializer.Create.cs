@@ -51,7 +51,7 @@ namespace i2.Notebook.NuGraphJ.Charts
         private void CreateEdges(Dictionary<EndModel, TVertex> endModelToVertexMap, bool reversal)
         {
             List<LinkModel> links = ManagedChartUtilities.GetLinkModels(mChartModel, true);
-            for (int k = 0; k < links.Count; k += mLayoutRules ? GetN(k, links) : 1)
+            for (int k = 0; k < links.Count; k += mLayoutRules ? CountSameEndLinks(k, links) : 1)
             {
                 LinkModel link = links[k];
                 TVertex vA, vB;

@@ -212,16 +212,16 @@ namespace i2.Notebook.NuGraphJ.Charts
         /// <summary>
         /// Counts the run of links starting at index k that share the same EndA and EndB objects as
         /// links[k], including links[k] itself. Example: if links 3, 4 and 5 share ends and 6
-        /// differs, GetN(3) returns 3. The count only covers adjacent links, so links must be
+        /// differs, CountSameEndLinks(3) returns 3. The count only covers adjacent links, so links must be
         /// grouped by end pair.
         /// </summary>
-        private int GetN(int k, List<LinkModel> links)
+        private int CountSameEndLinks(int k, List<LinkModel> links)
         {
-            LinkModel linkSrc = links[k];
+            LinkModel firstLink = links[k];
             for (int j = k + 1; j < links.Count; ++j)
             {
-                LinkModel linkEnd = links[j];
-                if ((object)linkEnd.EndA != (object)linkSrc.EndA || (object)linkEnd.EndB != (object)linkSrc.EndB)
+                LinkModel link = links[j];
+                if ((object)link.EndA != (object)firstLink.EndA || (object)link.EndB != (object)firstLink.EndB)
                     return j - k;
             }
             return links.Count - k;

@@ -70,9 +70,9 @@ namespace i2.Notebook.NuGraphJ.Charts
         public int CompareTo(ChartEdge other)
         {
             // assume that the Item Id implements the IntPtr <=> Int conversion.
-            int v1 = (int) mLinkModel.ItemId;
-            int v2 = (int) other.ChartLinkModel.ItemId;
-            return v1.CompareTo(v2);
+            int id = (int) mLinkModel.ItemId;
+            int otherId = (int) other.ChartLinkModel.ItemId;
+            return id.CompareTo(otherId);
         }
 
         #endregion

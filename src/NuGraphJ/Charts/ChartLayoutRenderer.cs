@@ -88,9 +88,9 @@ namespace i2.Notebook.NuGraphJ.Charts
       chartEnd.GetExtent(ref left, ref top, ref width, ref height);
       double thisNodeCenterX = left + (width / 2.0);
       double thisNodeCenterY = top + (height / 2.0);
-      double chartEnd1X = chartEnd.X;
-      double chartEnd1Y = chartEnd.Y;
-      NgVector offset = new NgVector(chartEnd1X - thisNodeCenterX, chartEnd1Y - thisNodeCenterY);
+      double chartEndX = chartEnd.X;
+      double chartEndY = chartEnd.Y;
+      NgVector offset = new NgVector(chartEndX - thisNodeCenterX, chartEndY - thisNodeCenterY);
       return offset;
     }
     /// <see cref="RendererBase{TGraph,TVertex,TEdge}.DrawEdge"/>
