@@ -118,7 +118,7 @@ namespace i2.Notebook.NuGraph.Charts
 			{
 				// The arrow points at v2's end; the chart may store the ends swapped, so the
 				// link's own ends are checked to pick End1 or End2.
-				arrowStyle = (object)end2 == link.End2 ? ArrowStyle.ArrowStyleEnd2 : ArrowStyle.ArrowStyleEnd1;
+				arrowStyle = end2 == link.End2 ? ArrowStyle.ArrowStyleEnd2 : ArrowStyle.ArrowStyleEnd1;
 			}
 
 			var linkStyle = (LNLinkStyle)link.Style;
@@ -126,7 +126,7 @@ namespace i2.Notebook.NuGraph.Charts
             linkStyle.set_SubItemVisible(SubItem.SubItemLabel, mShowLinkLabels);
 
 			// The changed style is assigned back so the link takes it up.
-			link.Style = (LNCIStyle)linkStyle;
+			link.Style = linkStyle;
 
 			return link;
 		}

@@ -199,7 +199,7 @@ namespace i2.Notebook.NuGraphJ.Charts
                 {
                     // Reference comparison picks the opposite end of the link, so a link looping
                     // back to the same end yields EndB.
-                    EndModel otherEnd = ((object)endModel == (object)link.EndA) ? link.EndB : link.EndA;
+                    EndModel otherEnd = (endModel == link.EndA) ? link.EndB : link.EndA;
                     if (otherEnd.IsVisible && otherEnd.Representation == Representation.EllipseAvoid)
                         return VertexAction.Avoid;
                 }
@@ -221,7 +221,7 @@ namespace i2.Notebook.NuGraphJ.Charts
             for (int j = k + 1; j < links.Count; ++j)
             {
                 LinkModel link = links[j];
-                if ((object)link.EndA != (object)firstLink.EndA || (object)link.EndB != (object)firstLink.EndB)
+                if (link.EndA != firstLink.EndA || link.EndB != firstLink.EndB)
                     return j - k;
             }
             return links.Count - k;
@@ -229,7 +229,7 @@ namespace i2.Notebook.NuGraphJ.Charts
 
         private bool TryGetAttributeInstance(AttributeClassModel attClassModel, AttributeInstanceReferenceCollection instModels, out AttributeInstanceModel instModel)
         {
-            instModel = instModels.FindFirst(x => (object)x.AttributeClass == (object)attClassModel);
+            instModel = instModels.FindFirst(x => x.AttributeClass == attClassModel);
             return instModel != null;
         }
 

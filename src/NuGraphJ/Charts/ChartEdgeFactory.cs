@@ -102,7 +102,7 @@ namespace i2.Notebook.NuGraphJ.Charts
             {
                 // The arrow is placed at whichever of the link's ends corresponds to v2, so the
                 // arrow always points from v1 to v2 regardless of how the link orders its ends.
-                bool v2IsEnd2 = ((object)e2 == (object)link.End2);
+                bool v2IsEnd2 = (e2 == link.End2);
                 arrowStyle = v2IsEnd2 ? ArrowStyle.End : ArrowStyle.Start;
             }
                 
