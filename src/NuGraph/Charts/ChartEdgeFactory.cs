@@ -81,8 +81,7 @@ namespace i2.Notebook.NuGraph.Charts
 		public ChartEdge CreateEdge(ChartVertex v1, ChartVertex v2)
 		{
 			var id = GetNextSeqId();
-			var edge = CreateEdge(v1, v2, id);
-			return edge;
+			return CreateEdge(v1, v2, id);
 		}
 
 		/// <summary>
@@ -95,15 +94,13 @@ namespace i2.Notebook.NuGraph.Charts
             // must already hold the new link.
             IntPtr nativeItemId = (IntPtr)lnLink.Id;
 			var linkModel = mChartModel.Links[nativeItemId];
-			var edge = new ChartEdge(id, v1, v2, linkModel);
-			return edge;
+			return new ChartEdge(id, v1, v2, linkModel);
 		}
 
 		public ChartEdge CreateEdge(ChartVertex v1, ChartVertex v2, LinkModel linkModel)
 		{
 			string id = GetLinkId(linkModel);
-			var edge = new ChartEdge(id, v1, v2, linkModel);
-			return edge;
+			return new ChartEdge(id, v1, v2, linkModel);
 		}
 
 		private LNLink CreateLink(ChartVertex v1, ChartVertex v2, string label)
@@ -162,8 +159,7 @@ namespace i2.Notebook.NuGraph.Charts
 		private string GetNextSeqId()
 		{
 			++mSeqId;
-			var id = "e" + mSeqId.ToString();
-			return id;
+			return "e" + mSeqId.ToString();
 		}
 	}
 }

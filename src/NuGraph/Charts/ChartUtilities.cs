@@ -638,8 +638,7 @@ namespace i2.Notebook.NuGraph.Charts
     /// <returns></returns>
     public static bool IsShownOnChart(LNLink chartLink)
     {
-      var result = (chartLink.Chart.ShowAllFlag || chartLink.Shown);
-      return result;
+      return (chartLink.Chart.ShowAllFlag || chartLink.Shown);
     }
 
     public static List<LNLink> GetChartLinks(LNChart chart, bool ordered)

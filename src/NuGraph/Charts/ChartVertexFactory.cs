@@ -58,8 +58,7 @@ namespace i2.Notebook.NuGraph.Charts
     public ChartVertex CreateVertex()
     {
       var id = GetNextSeqId();
-      var vertex = CreateVertex(id);
-      return vertex;
+      return CreateVertex(id);
     }
 
     /// <summary>
@@ -75,15 +74,13 @@ namespace i2.Notebook.NuGraph.Charts
       var icon = mChart.CreateIcon(mIconStyle, 0, 0, id, id);
       var itemId = (IntPtr)icon.Id;
       var endModel = mChartModel.Ends[itemId];
-      var vertex = new ChartVertex(id, endModel);
-      return vertex;
+      return new ChartVertex(id, endModel);
     }
 
     public ChartVertex CreateVertex(EndModel endModel)
     {
       var id = GetEndId(endModel);
-      var vertex = new ChartVertex(id, endModel);
-      return vertex;
+      return new ChartVertex(id, endModel);
     }
 
     private string GetEndId(EndModel endModel)
@@ -134,8 +131,7 @@ namespace i2.Notebook.NuGraph.Charts
     private string GetNextSeqId()
     {
       mSeqId = (mSeqId + 1);
-      var id = "v" + mSeqId;
-      return id;
+      return "v" + mSeqId;
     }
   }
 }

@@ -37,16 +37,14 @@ namespace i2.Notebook.NuGraph.Charts
       var itemID = (int)endModel.ItemId;
       var chartItem = chart.FindChartItemById(itemID);
       // Returns null when the ID is not found or the item is not an end.
-      var result = chartItem as LNEnd;
-      return result;
+      return chartItem as LNEnd;
     }
 
     public static LNLink GetLNLink(LNChart chart, LinkModel linkModel)
     {
       var itemID = (int)linkModel.ItemId;
       var chartItem = chart.FindChartItemById(itemID);
-      var result = chartItem as LNLink;
-      return result;
+      return chartItem as LNLink;
     }
 
     public static LNConnection GetLNConnection(LNChart chart, LinkModel linkModel)

@@ -55,8 +55,7 @@ namespace i2.Notebook.NuGraphJ.Charts
         public ChartEdge CreateEdge(ChartVertex v1, ChartVertex v2)
         {
             string id = GetNextSeqId();
-            ChartEdge e = CreateEdge(v1, v2, id);
-            return e;
+            return CreateEdge(v1, v2, id);
         }
 
         /// <summary>
@@ -75,16 +74,14 @@ namespace i2.Notebook.NuGraphJ.Charts
             LinkModel linkModel = mChartModel.Links[ptr];
 
             // Create the edge object.
-            ChartEdge result = new ChartEdge(id, v1, v2, linkModel);
-            return result;
+            return new ChartEdge(id, v1, v2, linkModel);
         }
 
         public ChartEdge CreateEdge(ChartVertex v1, ChartVertex v2, LinkModel linkModel)
         {
             // Derive the id from the link.
             string id = GetLinkId(linkModel);
-            ChartEdge result = new ChartEdge(id, v1, v2, linkModel);
-            return result;
+            return new ChartEdge(id, v1, v2, linkModel);
         }
 
         private LNLink CreateLink(ChartVertex v1, ChartVertex v2, string label)
@@ -156,8 +153,7 @@ namespace i2.Notebook.NuGraphJ.Charts
         private string GetNextSeqId()
         {
             mSeqId++;
-            string id = "e" + mSeqId.ToString();
-            return id;
+            return "e" + mSeqId.ToString();
         }
     }
 }

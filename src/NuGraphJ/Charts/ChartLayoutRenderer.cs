@@ -90,8 +90,7 @@ namespace i2.Notebook.NuGraphJ.Charts
       double thisNodeCenterY = top + (height / 2.0);
       double chartEndX = chartEnd.X;
       double chartEndY = chartEnd.Y;
-      NgVector offset = new NgVector(chartEndX - thisNodeCenterX, chartEndY - thisNodeCenterY);
-      return offset;
+      return new NgVector(chartEndX - thisNodeCenterX, chartEndY - thisNodeCenterY);
     }
     /// <see cref="RendererBase{TGraph,TVertex,TEdge}.DrawEdge"/>
     protected override void DrawEdge(TEdge e, Layout<TVertex, TEdge> layout)
