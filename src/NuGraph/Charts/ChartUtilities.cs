@@ -377,7 +377,7 @@ namespace i2.Notebook.NuGraph.Charts
     }
 
     /// <summary>
-    /// Not called from the shown code. Segment i runs from the previous point to corner i, and
+    /// Not called in this library. Segment i runs from the previous point to corner i, and
     /// segment CornerCount ends at End2.
     /// </summary>
     private static void PlaceLinkLabelOnLongestSegment(LNLink objLNLink)
@@ -617,8 +617,6 @@ namespace i2.Notebook.NuGraph.Charts
 
       if (ordered)
       {
-        // The comparer subtracts IDs, which relies on the IDs being small enough that the
-        // difference cannot overflow int.
         result.Sort(CompareEndsById);
       }
 

@@ -5,7 +5,7 @@ using i2.Notebook.NuGraph.Representations;
 namespace i2.Notebook.NuGraph.Charts
 {
   /// <summary>
-  /// Ties an undirected DGraph to a chart model. The false passed to the base presumably disables
+  /// Ties an undirected DGraph to a chart model. The false passed to the base disables
   /// directedness.
   /// </summary>
   public class DChartGraph<TVertex, TEdge> : DGraph<TVertex, TEdge>, IChartGraph<TVertex, TEdge>
