@@ -59,6 +59,7 @@ namespace i2.Notebook.NuGraph.Tests
 		}
 	}
 
+	[Collection("Curved lines setting")]
 	public class NuGraphChartTests
 	{
 		private static LNEntity Icon(LNChart chart, string label, int x = 0, int y = 0)

@@ -17,6 +17,7 @@ using ManagedChartUtilities = i2.Notebook.NuGraph.Charts.ManagedChartUtilities;
 
 namespace i2.Notebook.NuGraphJ.Tests
 {
+    [Collection("Curved lines setting")]
     public class NuGraphJChartTests
     {
         // One icon per name, 100 apart on y = 0; each spans (x-16,-16) to (x+16,32).
